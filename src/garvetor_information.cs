@@ -22,11 +22,30 @@ namespace GARVETOR
         private const byte DSM_CMD_GET_CFG = 3; //!< 通信情報、動作条件表示
         private const byte DSM_CMD_GET_DEMO = 4; //!< かんたん試運転情報表示
 
-        private const int COMM_MODE_RS232 = 0;// 通信規格 RS-232の場合
-        private const int COMM_MODE_RS485 = 1;// 通信規格 RS-485の場合
+        public const int GARVETOR_COMM_MODE_RS232 = 0;// 通信規格 RS-232の場合
+        public const int GARVETOR_COMM_MODE_RS485 = 1;// 通信規格 RS-485の場合
 
         public const int CMD_MODE_NORMAL = 0;// コマンドモード 通常時
         public const int CMD_MODE_CMDLINE = 1;// コマンドモード コマンドライン実行時
+
+        public const int GARVETOR_SM_STATUS_STRING = 2;// ステータスメッセージモード 要注意(赤色)
+
+        // 状態フラグ status のビット
+        public const UInt32 GARVETOR_STATUS_S1 = 0x0001;
+        public const UInt32 GARVETOR_STATUS_S2 = 0x0002;
+        public const UInt32 GARVETOR_STATUS_S3 = 0x0004;
+        public const UInt32 GARVETOR_STATUS_S4 = 0x0008;
+        public const UInt32 GARVETOR_STATUS_POS = 0x0010;
+        public const UInt32 GARVETOR_STATUS_SPD = 0x0020;
+        public const UInt32 GARVETOR_STATUS_FLT = 0x0040;
+        public const UInt32 GARVETOR_STATUS_ORG = 0x0080;
+        public const UInt32 GARVETOR_STATUS_STP = 0x0100;
+        public const UInt32 GARVETOR_STATUS_WRONG_CMD = 0x0200;
+        public const UInt32 GARVETOR_STATUS_FLASH_ERR = 0x0400;
+        public const UInt32 GARVETOR_STATUS_DEMO = 0x0800;
+        public const UInt32 GARVETOR_STATUS_HIGH_SPEED = 0x1000;
+        public const UInt32 GARVETOR_STATUS_POWER = 0x2000;
+        public const UInt32 GARVETOR_STATUS_ZERO = 0x4000;
 
         /// <summary>
         /// 管理するVSMDのインスタンスを返す
@@ -471,8 +490,8 @@ namespace GARVETOR
 
         /// <summary>
         /// RS-232で通信しているのか、RS-485で通信しているのか
-        /// COMM_MODE_RS232	→	RS-232
-        /// COMM_MODE_RS485	→	RS-485
+        /// GARVETOR_COMM_MODE_RS232	→	RS-232
+        /// GARVETOR_COMM_MODE_RS485	→	RS-485
         /// で、コマンドの送受信のparse処理で使用する
         /// </summary>
         public static int commMode
@@ -1031,11 +1050,11 @@ namespace GARVETOR
                                     // The allowed rate depends on the link: 2400–230400 for RS-485
                                     // and 9600–921600 for RS-232. Any other commMode value accepts
                                     // every rate.
-                                    if ( commMode == COMM_MODE_RS485 && (val<2400 || 230400<val) )
+                                    if ( commMode == GARVETOR_COMM_MODE_RS485 && (val<2400 || 230400<val) )
                                     {
                                         ret = false;
                                     }
-                                    else if( commMode == COMM_MODE_RS232 && (val<9600 || 921600<val) )
+                                    else if( commMode == GARVETOR_COMM_MODE_RS232 && (val<9600 || 921600<val) )
                                     {
                                         ret = false;
                                     }
@@ -1049,7 +1068,7 @@ namespace GARVETOR
                                     ret = false;
                                 }
                             }
-                            else if (COMM_MODE_RS485 == commMode && "cid".Equals(set[0]))
+                            else if (GARVETOR_COMM_MODE_RS485 == commMode && "cid".Equals(set[0]))
                             {// RS-485による通信の時のみ使用する。　RS-232通信では使用しない。
                                 try
                                 {
