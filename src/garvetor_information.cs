@@ -647,6 +647,25 @@ namespace GARVETOR
         /// <param name="res"></param>
         public void parse(byte[] res)
         {
+            // 動作状態表示の応答はバイナリなので、文字列としては扱わない。
+            // 21 bytes: byte 0 opens the line, 1 the drive, 2 the type, then speed (3..7),
+            // position (8..12) and status (13..17) as 5 bytes of 7 bits, the check bytes and the
+            // closing byte. A line of another length or with a bad check is dropped.
+            if (res.Length > 2 && res[2] == DSM_CMD_STS)
+            {
+                if (res.Length == 21 && bcc_checksum(res))
+                {
+                    byte[] val = new byte[5];
+                    Array.Copy(res, 3, val, 0, 5);
+                    curSpd = convertFloat(val);
+                    Array.Copy(res, 8, val, 0, 5);
+                    curPos = convertInt(val);
+                    Array.Copy(res, 13, val, 0, 5);
+                    status = convertUint(val);
+                }
+                return;
+            }
+
             // Encoding.Default is the system ANSI code page, so non-ASCII bytes in a reply decode
             // differently on machines with different locales.
             string s = Encoding.Default.GetString(res, 0, res.Length);
