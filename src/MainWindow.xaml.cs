@@ -332,7 +332,7 @@ namespace GARVETOR
                 // state after a failed close.
                 if (!garvetor_information.comPort.IsOpen)
                 {
-                    garvetor_information.statusString = "Success to close serial port : " + com_ports.SelectedIndex + ".";
+                    garvetor_information.statusString = "Success to close serial port : " + com_ports.SelectedValue + ".";
                     garvetor_information.statusMode = 0x01;
                 }
                 else
@@ -614,6 +614,11 @@ namespace GARVETOR
             }
             else
             {
+                // On RS485 every bus id 1 to 16 is asked; its queue sends "id dev".
+                for (int i = 1; i <= 16; i++)
+                {
+                    garvetor_information.get_info(i).sendCommand("dev");
+                }
             }
         }
 
