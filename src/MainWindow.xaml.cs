@@ -146,11 +146,11 @@ namespace GARVETOR
             }
 
 
-            if (garvetor_information.cmdString !=null && !cmd_cmd.Equals(garvetor_information.cmdString))
+            if (garvetor_information.cmdString !=null && !cmd_cmd.Text.Equals(garvetor_information.cmdString))
             {
                 cmd_cmd.Text = garvetor_information.cmdString;
             }
-            if (!cmd_res.Equals(garvetor_information.resString))
+            if (!string.Equals(cmd_res.Text, garvetor_information.resString))
             {
                 cmd_res.Text = garvetor_information.resString;
             }
@@ -338,6 +338,7 @@ namespace GARVETOR
                 else
                 {
                     garvetor_information.statusString = "Failed to close serial port : " + com_ports.SelectedValue + ".";
+                    garvetor_information.statusMode = 0x02;
 
                 }
             }
@@ -445,12 +446,12 @@ namespace GARVETOR
         /// <summary>
         /// Port names are sorted by number, so "COM10" comes after "COM9" and not between "COM1"
         /// and "COM2". The user's choice is found again by port number, and the first port is
-        /// picked when it is gone. Any name that is not "COM" followed by a number throws in
-        /// int.Parse.
+        /// picked when it is gone. A name that is not "COM" followed by a number is left out.
         /// </summary>
         private void com_update()
         {
-            string[] ports = SerialPort.GetPortNames();
+            string[] ports = Array.FindAll(SerialPort.GetPortNames(),
+                name => System.Text.RegularExpressions.Regex.IsMatch(name, "^COM[0-9]+$"));
             if (ports.Length > 0)
             {
 
@@ -511,6 +512,11 @@ namespace GARVETOR
             {
                 com_ports.Items.Clear();
                 com_port_list = null;
+                // The open port went with the last device.
+                if (isComPortOpened)
+                {
+                    serialPortClose();
+                }
             }
 
         }
@@ -561,12 +567,12 @@ namespace GARVETOR
 
             garvetor_information.comPort.DataReceived += new SerialDataReceivedEventHandler(com_data_recieved);
 
-            // The infos are created before any panel asks get_info for them. Only one panel, for
-            // index 0, is built here.
+            // The infos are created before any panel asks get_info for them. A panel is built for
+            // each of the 17 indexes; it stays hidden until its unit answers.
             garvetor_information.create_infos();
 
             var p = motorList as Panel;
-            for( int i = 0 ; i < 1; i++ )
+            for( int i = 0 ; i < 17; i++ )
             {
                 garvetor_configs[i] = new garvetor_configurator();
                 garvetor_configs[i].info = garvetor_information.get_info(i);

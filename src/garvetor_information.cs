@@ -378,8 +378,8 @@ namespace GARVETOR
         /// <param name="flg">VSMDから応答を受信するかどうか</param>
         private static void _sendCmd(string cmd, bool flg)
         {
-            // Nothing is sent and no wait is started while the port is closed. Write exceptions
-            // are swallowed, and in that case the waiting flag is left as it was.
+            // Nothing is sent and no wait is started while the port is closed. A failed write is
+            // shown in the status, and the waiting flag is left as it was.
             if (comPort.IsOpen)
             {
                 try
@@ -408,7 +408,8 @@ namespace GARVETOR
                 }
                 catch
                 {
-                    // do nothing.
+                    statusString = "Failed to send command : " + cmd;
+                    statusMode = 2;
                 }
             }
         }
@@ -673,9 +674,8 @@ namespace GARVETOR
             // スペースで文字列を切る
             string[] sep = s.Split(' ');
 
-            // Indexes sep[0][0] and [1] without a length check, so an empty reply line or one
-            // whose first token is shorter than two characters throws here.
-            if (sep[0][0]=='V'&& sep[0][1] == 'S')//!< デバイス情報
+            // An empty reply line or a first token shorter than two characters is no device info.
+            if (sep[0].Length > 1 && sep[0][0]=='V'&& sep[0][1] == 'S')//!< デバイス情報
             {
                 // デバイス情報の格納
                 devInfo = sep[0];
@@ -771,9 +771,9 @@ namespace GARVETOR
                     }
                     resString = sb.ToString();
                 }
-                // Every reply is parsed into infos[0], whichever unit was addressed, and any reply
-                // clears the waiting flag.
-                infos[0].parse(recieveBuf);
+                // A reply is parsed into the unit whose command was sent last, infos[0] before any
+                // was sent, and any reply clears the waiting flag.
+                (cmdGarvetorObject ?? infos[0]).parse(recieveBuf);
                 flagWaitingRes = false;
             }
         }
@@ -799,6 +799,7 @@ namespace GARVETOR
                         cmd = broadcastList[0];
                         broadcastList.RemoveAt(0);
                         flag = false;
+                        cmdGarvetorObject = infos[0];
                     }
                 }
                 else
@@ -806,6 +807,10 @@ namespace GARVETOR
                     // Each call serves one unit's queue in round-robin order over indexes 0..16
                     // and then wraps. A unit with nothing queued uses up its turn without sending.
                     cmd = infos[garvetorIndex].getCommand(garvetorIndex);
+                    if (cmd != null)
+                    {// 応答を受け取るVSMDを覚えておく
+                        cmdGarvetorObject = infos[garvetorIndex];
+                    }
 
                     garvetorIndex++;
                     if (garvetorIndex > 16)
@@ -1497,9 +1502,11 @@ namespace GARVETOR
                 }
                 else if ("zero".Equals(tmpcmd[0]))
                 {// ゼロセットを操作する。
-                    // "zero" with no argument throws IndexOutOfRange outside any try, so the
-                    // exception reaches the caller of sendCommand.
-                    if ("start".Equals(tmpcmd[1]))
+                    if (1 == tmpcmd.Length)
+                    {// 引数がない
+                        ret = false;
+                    }
+                    else if ("start".Equals(tmpcmd[1]))
                     {// ゼロセットを開始する
                         ;
                     }
