@@ -127,7 +127,7 @@ namespace GARVETOR
                     case 0x01:
                         status_bar.Foreground = sbar_color_success;
                         break;
-                    case 0x02:
+                    case garvetor_information.GARVETOR_SM_STATUS_STRING:
                         status_bar.Foreground = sbar_color_fault;
                         break;
                     default:
@@ -278,7 +278,7 @@ namespace GARVETOR
             if (com_ports.SelectedValue == null)
             {
                 garvetor_information.statusString = "Failed to open serial port : .";
-                garvetor_information.statusMode = 0x02;
+                garvetor_information.statusMode = garvetor_information.GARVETOR_SM_STATUS_STRING;
                 return;
             }
 
@@ -295,7 +295,7 @@ namespace GARVETOR
             catch
             {
                 garvetor_information.statusString = "Failed to open serial port : " + com_ports.SelectedValue +".";
-                garvetor_information.statusMode = 0x02;
+                garvetor_information.statusMode = garvetor_information.GARVETOR_SM_STATUS_STRING;
                 return;
             }
 
@@ -338,7 +338,7 @@ namespace GARVETOR
                 else
                 {
                     garvetor_information.statusString = "Failed to close serial port : " + com_ports.SelectedValue + ".";
-                    garvetor_information.statusMode = 0x02;
+                    garvetor_information.statusMode = garvetor_information.GARVETOR_SM_STATUS_STRING;
 
                 }
             }
@@ -369,13 +369,13 @@ namespace GARVETOR
         private void cmd_mode_Checked(object sender, RoutedEventArgs e)
         {
             cmd_box.Visibility = Visibility.Visible;
-            garvetor_information.cmdMode = 0x01;
+            garvetor_information.cmdMode = garvetor_information.CMD_MODE_CMDLINE;
         }
 
         private void cmd_mode_Unchecked(object sender, RoutedEventArgs e)
         {
             cmd_box.Visibility = Visibility.Hidden;
-            garvetor_information.cmdMode = 0x00;
+            garvetor_information.cmdMode = garvetor_information.CMD_MODE_NORMAL;
         }
 
         private void TextBox_KeyDown(object sender, KeyEventArgs e)
@@ -406,7 +406,7 @@ namespace GARVETOR
                             }
                             else if (cid == 0)
                             {
-                                if (garvetor_information.commMode == 0)
+                                if (garvetor_information.commMode == garvetor_information.GARVETOR_COMM_MODE_RS232)
                                 {
                                     isError = true;
                                 }
@@ -433,7 +433,7 @@ namespace GARVETOR
                     if (isError)
                     {
                         garvetor_information.statusString = "wrong command : " + cmd_line.Text;
-                        garvetor_information.statusMode = 0x02;
+                        garvetor_information.statusMode = garvetor_information.GARVETOR_SM_STATUS_STRING;
 
                     }
 
@@ -636,7 +636,7 @@ namespace GARVETOR
         {
             garvetor_information.commMode = com_mode.SelectedIndex;
 
-            if (garvetor_information.commMode == 0)
+            if (garvetor_information.commMode == garvetor_information.GARVETOR_COMM_MODE_RS232)
             {
                 bdr_2400.Visibility = Visibility.Collapsed;
                 bdr_4800.Visibility = Visibility.Collapsed;

@@ -135,7 +135,7 @@ namespace GARVETOR
 
                     // In command mode 0, a new device triggers a "cfg" request. isCfg is cleared,
                     // so the parameter editors stay disabled until something else sets it again.
-                    if (garvetor_information.cmdMode == 0)
+                    if (garvetor_information.cmdMode == garvetor_information.CMD_MODE_NORMAL)
                     {
                         info.sendCommand("cfg");
                         info.isCfg = false;

@@ -409,7 +409,7 @@ namespace GARVETOR
                 catch
                 {
                     statusString = "Failed to send command : " + cmd;
-                    statusMode = 2;
+                    statusMode = GARVETOR_SM_STATUS_STRING;
                 }
             }
         }
@@ -839,7 +839,7 @@ namespace GARVETOR
                     // On timeout the command is abandoned, not retried, and the status is shown in
                     // mode 2 (red).
                     statusString = "no response ... command : " + cmdString;
-                    statusMode = 2;
+                    statusMode = GARVETOR_SM_STATUS_STRING;
                     waitResTimer.stop();
                     flagWaitingRes = false;
                 }
