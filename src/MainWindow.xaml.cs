@@ -571,7 +571,6 @@ namespace GARVETOR
             // each of the 17 indexes; it stays hidden until its unit answers.
             garvetor_information.create_infos();
 
-            var p = motorList as Panel;
             for( int i = 0 ; i < 17; i++ )
             {
                 garvetor_configs[i] = new garvetor_configurator();
@@ -582,7 +581,7 @@ namespace GARVETOR
 
                 garvetor_configs[i].CID = i ;
 
-                p.Children.Add(garvetor_configs[i]);
+                motorList.Children.Add(garvetor_configs[i]);
             }
 
 

@@ -639,7 +639,7 @@ namespace GARVETOR
                 bcc ^= res[i];
             }
 
-            return (bcc == 0) ? true : false;
+            return bcc == 0;
         }
 
         /// <summary>
@@ -883,8 +883,7 @@ namespace GARVETOR
             bool ret = true;
             // Commands are matched in lower case, but the original text is what gets queued and
             // sent.
-            string tmp = cmd.ToLower();
-            string[] tmpcmd = tmp.Split(' ');
+            string[] tmpcmd = cmd.ToLower().Split(' ');
             // Split always returns at least one element, so this branch always runs. An empty
             // string is already caught in sendCommand.
             if (0 < tmpcmd.Length)
