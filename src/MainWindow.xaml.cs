@@ -246,16 +246,16 @@ namespace GARVETOR
             string strErrMsg=null;
             try
             {
-                int a = int.Parse(com_baudrate.Text);
+                int baudrate = int.Parse(com_baudrate.Text);
                 if (com_mode.SelectedIndex == 0) {
-                    if (a < 9600 || a > 921600)
+                    if (baudrate < 9600 || baudrate > 921600)
                     {
                         strErrMsg = "baudrate range is (9600,921600)";
                     }
                 }
                 else
                 {
-                    if (a < 2400 || a > 230400)
+                    if (baudrate < 2400 || baudrate > 230400)
                     {
                         strErrMsg = "baudrate range is (2400,230400)";
                     }
@@ -393,14 +393,14 @@ namespace GARVETOR
                     // command.
                     if (com_mode.SelectedIndex > 0)
                     {
-                        var tmp = cmd_line.Text.Split(' ');
+                        var words = cmd_line.Text.Split(' ');
                         try
                         {
-                            int cid = int.Parse(tmp[0]);
+                            int cid = int.Parse(words[0]);
 
                             if (cid > 0 && cid <= 0x10)
                             {
-                                var cmd = cmd_line.Text.Substring(tmp[0].Length + 1);
+                                var cmd = cmd_line.Text.Substring(words[0].Length + 1);
 
                                 garvetor_information.get_info(cid).sendCommand(cmd);
                             }

@@ -762,8 +762,8 @@ namespace GARVETOR
         {
             try
             {
-                int cmd = Int32.Parse(ctrl_target_pos.Text);
-                info.sendCommand("pos " + cmd.ToString("d"));
+                int pos = Int32.Parse(ctrl_target_pos.Text);
+                info.sendCommand("pos " + pos.ToString("d"));
             }
             catch
             { }
